@@ -14,7 +14,6 @@ namespace torneTec.SCALEXIOExperimentAdapter
     using torneTec.PlatformManagement.Automation;
     using torneTec.PlatformManagement.PlatformObjects;
     using torneTec.PlatformManagement.PlatformObjects.DownloadManager;
-    using torneTec.PlatformObjects.Common.ExceptionService;
     using torneTec.SCALEXIOExperimentAdapter.Messages;
     using System;
     using System.Collections.Generic;

@@ -5,7 +5,6 @@ namespace torneTec.Common.BasicVarDesc
 {
     [Guid("97DD7D66-4FC6-4ED1-983A-BBC42B81CF28")]
     [ComImport]
-    [TypeIdentifier]
     public interface IVDMetaInformation : IVDBase
     {
         string Name

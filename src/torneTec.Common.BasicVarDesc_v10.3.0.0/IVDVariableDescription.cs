@@ -5,7 +5,6 @@ namespace torneTec.Common.BasicVarDesc
 {
     [Guid("7BEE4EB6-89B0-4547-AC62-009C861BEC08")]
     [ComImport]
-    [TypeIdentifier]
     public interface IVDVariableDescription : IVDBase
     {
         IVDVariableDescriptionInfo Information

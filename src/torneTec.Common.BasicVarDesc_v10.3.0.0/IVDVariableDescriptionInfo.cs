@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 namespace torneTec.Common.BasicVarDesc
 {
     [ComImport]
-    [TypeIdentifier]
     [Guid("AF061CDB-E5A0-4F0B-AC27-180F7FF96F8A")]
     public interface IVDVariableDescriptionInfo : IVDBase
     {

@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 
 using torneTec;
 using torneTec.Common.Serialization;
-using torneTec.Platform.Adapter;
 using torneTec.PlatformAdapterObjects;
 using torneTec.PlatformObjects.Common.Resources;
 using torneTec.PlatformObjects.RDV.Resources;
@@ -17,10 +16,8 @@ using torneTec.Visualization.PropertyGrid;
 using torneTec.Visualization;
 using torneTec.Common;
 using torneTec.PlatformManagement.Foundation;
-using torneTec.Common.Model;
 
 using torneTec.Common.Automation;
-using torneTec.PlatformAdapterObjects.ApplicationStatus;
 using System;
 
 namespace torneTec.SCALEXIOExperimentAdapter

@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 
 using torneTec;
 using torneTec.Common.Automation;
-using torneTec.Platform.Adapter;
 using torneTec.PlatformAdapterObjects;
 using torneTec.PlatformObjects.Common.Resources;
 using torneTec.PlatformManagement.Automation;
