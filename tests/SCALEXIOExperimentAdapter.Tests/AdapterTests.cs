@@ -174,6 +174,7 @@ namespace SCALEXIO.Tests
             Assert.Same(facade, host.Adapter.AssignedPlatformInternal);
             host.Platform.HardwareNodes.Clear();
             Assert.Null(host.Adapter.AssignedPlatforms);
+            Assert.Null(new torneTec.SCALEXIOExperimentAdapter.SCALEXIOExperimentAdapter().AssignmentInternal);
         }
 
         [Fact]
