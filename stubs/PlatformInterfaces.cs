@@ -58,7 +58,7 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement.PlatformInterfaces
         StopCurrentApplication = 128
     }
 
-    public enum PlatformInformation { BoardName = 0, MACAddress = 1, IPAddress = 2, Identifier = 3 }
+    public enum PlatformInformation { BoardName = 0, IPAddress = 2, Identifier = 3 }
     public enum PropertyFacadeType { Hardware, Software }
     public enum ApplicationState { Loaded, Running, Stopped, Unloaded }
 

@@ -55,7 +55,6 @@ namespace torneTec.PlatformManagement.PlatformObjects
             switch (information)
             {
                 case PlatformInformation.BoardName: return BoardName;
-                case PlatformInformation.MACAddress: return MACAddress;
                 case PlatformInformation.IPAddress: return IPAddress;
                 case PlatformInformation.Identifier: return Identifier;
                 default: return null;
