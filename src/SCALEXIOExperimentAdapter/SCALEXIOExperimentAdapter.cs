@@ -1383,78 +1383,83 @@ namespace torneTec.SCALEXIOExperimentAdapter
         {
             using (new ScopedProgressHelper(ProgressedSubActivities.RTApplicationLoading, progressHelper, this.AssignedPlatform, ProgressSupportActivity.Operational))
             {
-                if (LicenseCheck() == true)
+                try
                 {
-                    bCheckIfDownloadAllowed = false; //no transactionstate.poweron event allowed
-
-                    IsMeasuringAllowed = true;
-                    IsStartOnlineCalibrationAllowed = true;
-
-                    //check if somewhere an application was selected:
-                    if (String.IsNullOrEmpty(appPath))
+                    if (LicenseCheck() == true)
                     {
-                        //no Application is available, therefore lock measurement and online calibration:
-                        IsMeasuringAllowed = false;
-                        IsStartOnlineCalibrationAllowed = false;
-                    }
-                    else
-                    {
-                        // if the download has been started via PM UI we always want to stop + load and start afterwards in case of ControllabeRealtimeApplication
-                        ControllableRealTimeApplication app = null;
-                        IRTApplicationSupportingPlatform appSupporting = this.AssignedPlatform as IRTApplicationSupportingPlatform;
-                        if (appSupporting != null)
-                        {
-                            LoadOption option = LoadOption.RTProcessingUnitNotReset;
-                            // in case of calibration state sync we have to load the RTApp in calibration state as well
-                            if ((PlatformCalibrationState)this.GetPlatformState(PlatformStates.Calibration) == PlatformCalibrationState.Calibration)
-                            {
-                                option |= LoadOption.RunInCalibrationState;
-                            }
+                        bCheckIfDownloadAllowed = false; //no transactionstate.poweron event allowed
 
-                            option |= ((this.generalSettings as SCALEXIOGeneralSettings).EnforceStartingRealtimeApplication || (this.generalSettings as SCALEXIOGeneralSettings).StartRealtimeApplicationAfterLoading) ? LoadOption.StartAfterLoading : LoadOption.Default;
+                        IsMeasuringAllowed = true;
+                        IsStartOnlineCalibrationAllowed = true;
 
-                            if ((this.generalSettings as SCALEXIOGeneralSettings).EnforceStartingRealtimeApplication)
-                            {
-                                option |= LoadOption.StopCurrentApplication;
-                            }
-                            app = appSupporting.LoadRTApplication(appPath, option) as ControllableRealTimeApplication;
-                        }
-                        // after download / starting of previosly loaded application, check state:
-                        if (app != null)
+                        //check if somewhere an application was selected:
+                        if (String.IsNullOrEmpty(appPath))
                         {
-                            // determine if measurement and online calibration can be done after selecting an application to download:
-                            CheckApplicationState(app.State);
-                        }
-
-                        if (app == null)
-                        {
-                            //no Application was loaded, therefore lock measurement and online calibration:
+                            //no Application is available, therefore lock measurement and online calibration:
                             IsMeasuringAllowed = false;
                             IsStartOnlineCalibrationAllowed = false;
                         }
-                        else if (app != null && app.State == ApplicationState.Running)
+                        else
                         {
-                            // online calibration is possible after the download of an application even if the processing unit is not in calibration mode
-                            if (this.CalibrationState == PlatformCalibrationState.Undefined)
+                            // if the download has been started via PM UI we always want to stop + load and start afterwards in case of ControllabeRealtimeApplication
+                            ControllableRealTimeApplication app = null;
+                            IRTApplicationSupportingPlatform appSupporting = this.AssignedPlatform as IRTApplicationSupportingPlatform;
+                            if (appSupporting != null)
                             {
-                                IsMeasuringAllowed = false;
+                                LoadOption option = LoadOption.RTProcessingUnitNotReset;
+                                // in case of calibration state sync we have to load the RTApp in calibration state as well
+                                if ((PlatformCalibrationState)this.GetPlatformState(PlatformStates.Calibration) == PlatformCalibrationState.Calibration)
+                                {
+                                    option |= LoadOption.RunInCalibrationState;
+                                }
+
+                                option |= ((this.generalSettings as SCALEXIOGeneralSettings).EnforceStartingRealtimeApplication || (this.generalSettings as SCALEXIOGeneralSettings).StartRealtimeApplicationAfterLoading) ? LoadOption.StartAfterLoading : LoadOption.Default;
+
+                                if ((this.generalSettings as SCALEXIOGeneralSettings).EnforceStartingRealtimeApplication)
+                                {
+                                    option |= LoadOption.StopCurrentApplication;
+                                }
+                                app = appSupporting.LoadRTApplication(appPath, option) as ControllableRealTimeApplication;
                             }
-                            else
+                            // after download / starting of previosly loaded application, check state:
+                            if (app != null)
                             {
-                                IsStartOnlineCalibrationAllowed = false;
+                                // determine if measurement and online calibration can be done after selecting an application to download:
+                                CheckApplicationState(app.State);
+                            }
+
+                            if (app == null)
+                            {
+                                //no Application was loaded, therefore lock measurement and online calibration:
                                 IsMeasuringAllowed = false;
+                                IsStartOnlineCalibrationAllowed = false;
+                            }
+                            else if (app != null && app.State == ApplicationState.Running)
+                            {
+                                // online calibration is possible after the download of an application even if the processing unit is not in calibration mode
+                                if (this.CalibrationState == PlatformCalibrationState.Undefined)
+                                {
+                                    IsMeasuringAllowed = false;
+                                }
+                                else
+                                {
+                                    IsStartOnlineCalibrationAllowed = false;
+                                    IsMeasuringAllowed = false;
+                                }
                             }
                         }
                     }
+                    else
+                    {
+                        //No License available for loading the daqboard.
+                        IsMeasuringAllowed = false;
+                        IsStartOnlineCalibrationAllowed = false;
+                    }
                 }
-                else
+                finally
                 {
-                    //No License available for loading the daqboard.
-                    IsMeasuringAllowed = false;
-                    IsStartOnlineCalibrationAllowed = false;
+                    bCheckIfDownloadAllowed = true; //TransactionState.PowerOn event allowed from now on.
                 }
-
-                bCheckIfDownloadAllowed = true; //TransactionState.PowerOn event allowed from now on.
             }
         }
 

@@ -83,7 +83,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
         public override bool Equals(object obj)
         {
             var comparer = new UniversalPropertyComparer<SCALEXIOGeneralSettings>();
-            return comparer.Equals(this, (SCALEXIOGeneralSettings)obj);
+            return comparer.Equals(this, obj as SCALEXIOGeneralSettings);
         }
 
         /// <summary>
