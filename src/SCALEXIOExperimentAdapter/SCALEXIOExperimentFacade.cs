@@ -15,16 +15,15 @@ namespace torneTec.SCALEXIOExperimentAdapter
         public int GetLoadedRealtimeApplications(out object rtApps)
         {
             IUnknowns unknowns = null;
-            IRealTimeApplications realTimeApplications = null;
-            realTimeApplications = (this.parent.AssignedPlatform as IRTApplicationSupportingPlatform).RTApplications;
+            IRealTimeApplications realTimeApplications = (this.parent.AssignedPlatform as IRTApplicationSupportingPlatform).RTApplications;
             if (realTimeApplications != null)
             {
-                unknowns = (IUnknowns) new torneTec.Common.ComBase.Unknowns();
-                foreach (object obj2 in realTimeApplications)
+                unknowns = new torneTec.Common.ComBase.Unknowns();
+                foreach (object application in realTimeApplications)
                 {
-                    if (obj2 != null)
+                    if (application != null)
                     {
-                        unknowns.Add(obj2);
+                        unknowns.Add(application);
                     }
                 }
             }
@@ -34,15 +33,15 @@ namespace torneTec.SCALEXIOExperimentAdapter
 
         public int LoadRealtimeApplication(string fullPath)
         {
-            SCALEXIOGeneralSettings parent = this.parent.GeneralSettings as SCALEXIOGeneralSettings;
-            LoadOption none = (LoadOption) 192;
-            if ((parent != null) && (parent.StartRealtimeApplicationAfterLoading || parent.EnforceStartingRealtimeApplication))
+            SCALEXIOGeneralSettings settings = this.parent.GeneralSettings as SCALEXIOGeneralSettings;
+            LoadOption option = LoadOption.RTProcessingUnitNotReset | LoadOption.StopCurrentApplication;
+            if ((settings != null) && (settings.StartRealtimeApplicationAfterLoading || settings.EnforceStartingRealtimeApplication))
             {
-                none |= (LoadOption) 16;
+                option |= LoadOption.StartAfterLoading;
             }
             if (this.parent != null)
             {
-                (this.parent.AssignedPlatform as IRTApplicationSupportingPlatform).LoadRTApplication(fullPath, none);
+                (this.parent.AssignedPlatform as IRTApplicationSupportingPlatform).LoadRTApplication(fullPath, option);
             }
             return 0;
         }
@@ -54,17 +53,16 @@ namespace torneTec.SCALEXIOExperimentAdapter
         protected override void InitializeProperties()
         {
             base.InitializeProperties();
-            base.AddProperty("DeviceTypeValue", (torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums.DeviceTypes) 240);
-            base.AddProperty("DeviceType", 240);
+            base.AddProperty("DeviceTypeValue", torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums.DeviceTypes.SCALEXIO);
+            base.AddProperty("DeviceType", (int)torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums.DeviceTypes.SCALEXIO);
             string key = "DeviceMemoryPageDescripton_%d".Replace("%d", 0.ToString());
-            torneTec.Common.ComBase.Strings info1 = new torneTec.Common.ComBase.Strings();
-            info1.Add(Properties.Resource.IDS_DESCUPLOAD);
-            info1.Add(Properties.Resource.IDS_DESCRDOWNLOAD);
-            info1.Add(Properties.Resource.IDS_UPL_CONNECTED);
-            info1.Add(Properties.Resource.IDS_DOWNL_CONNECTED);
+            torneTec.Common.ComBase.Strings pageDescriptions = new torneTec.Common.ComBase.Strings();
+            pageDescriptions.Add(Properties.Resource.IDS_DESCUPLOAD);
+            pageDescriptions.Add(Properties.Resource.IDS_DESCRDOWNLOAD);
+            pageDescriptions.Add(Properties.Resource.IDS_UPL_CONNECTED);
+            pageDescriptions.Add(Properties.Resource.IDS_DOWNL_CONNECTED);
             base.AddProperty(key, Properties.Resource.IDS_DESCRDOWNLOAD);
-            base.SetPropertyVisualisation(key, 1, info1);
-            info1 = null;
+            base.SetPropertyVisualisation(key, 1, pageDescriptions);
         }
 
         public int StartRealtimeApplication(object punkApplication)

@@ -26,7 +26,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 {
                     return m_STAInvoker.Call<string>(new STAInvoker.STACallWrapper<string>(() => ((IPmSCALEXIOHardwareInformation) this).ProductVersion));
                 }
-                using (AutomationFlag flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.ProductVersion;
                 }
@@ -40,7 +40,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 {
                     return this.m_STAInvoker.Call<double>(new STAInvoker.STACallWrapper<double>(() => ((IPmSCALEXIOHardwareInformation) this).Frequency));
                 }
-                using (AutomationFlag flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.Frequency;
                 }
@@ -55,7 +55,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 {
                     return this.m_STAInvoker.Call<string>(new STAInvoker.STACallWrapper<string>(() => ((IPmSCALEXIOHardwareInformation) this).CPU));
                 }
-                using (AutomationFlag flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.CPU;
                 }
@@ -70,7 +70,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 {
                     return this.m_STAInvoker.Call<int>(new STAInvoker.STACallWrapper<int>(() => ((IPmSCALEXIOHardwareInformation) this).RAMSize));
                 }
-                using (AutomationFlag flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.RAMSize;
                 }
@@ -85,7 +85,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 {
                     return this.m_STAInvoker.Call<int>(new STAInvoker.STACallWrapper<int>(() => ((IPmSCALEXIOHardwareInformation) this).FlashDriveSize));
                 }
-                using (AutomationFlag flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.FlashDriveSize;
                 }

@@ -51,7 +51,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 }
                 else
                 {
-                    using (AutomationFlag _autoFlag = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         return BoardType;
                     }
@@ -76,7 +76,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 }
                 else
                 {
-                    using (AutomationFlag _autoFlag = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         return Identifier;
                     }
@@ -102,7 +102,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 }
                 else
                 {
-                    using (AutomationFlag _autoFlag = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         return BoardName;
                     }
@@ -127,7 +127,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 }
                 else
                 {
-                    using (AutomationFlag _autoFlag = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         return IPAddress;
                     }
@@ -151,7 +151,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 }
                 else
                 {
-                    using (AutomationFlag _autoFlag = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         return MACAddress;
                     }

@@ -23,7 +23,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 {
                     return this.m_STAInvoker.Call<string>(new STAInvoker.STACallWrapper<string>(() => ((IPmSCALEXIOPlatformConnectionSettings) this).BoardName));
                 }
-                using (AutomationFlag flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.BoardName;
                 }
@@ -38,7 +38,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 {
                     return this.m_STAInvoker.Call<string>(new STAInvoker.STACallWrapper<string>(() => ((IPmSCALEXIOPlatformConnectionSettings) this).IPAddress));
                 }
-                using (AutomationFlag flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.IPAddress;
                 }
@@ -53,7 +53,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 {
                     return this.m_STAInvoker.Call<string>(new STAInvoker.STACallWrapper<string>(() => ((IPmSCALEXIOPlatformConnectionSettings) this).AliasName));
                 }
-                using (AutomationFlag flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.AliasName;
                 }
@@ -68,7 +68,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 {
                     return this.m_STAInvoker.Call<int>(new STAInvoker.STACallWrapper<int>(() => ((IPmSCALEXIOPlatformConnectionSettings) this).Identifier));
                 }
-                using (AutomationFlag flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.Identifier;
                 }
@@ -89,21 +89,16 @@ namespace torneTec.SCALEXIOExperimentAdapter
         {
             get
             {
-                string platformInformation;
                 if (this.parent.AssignedPlatform == null)
                 {
                     return "";
                 }
-                object obj2 = (this.parent.AssignedPlatform as IPlatformInformation).GetPlatformInformation((PlatformInformation) 0);
-                if (obj2 != null)
+                object platformInformation = (this.parent.AssignedPlatform as IPlatformInformation).GetPlatformInformation(PlatformInformation.BoardName);
+                if (platformInformation != null)
                 {
-                    platformInformation = (string) obj2;
+                    return (string) platformInformation;
                 }
-                else
-                {
-                    platformInformation = "";
-                }
-                return platformInformation;
+                return "";
             }
         }
 
@@ -112,21 +107,16 @@ namespace torneTec.SCALEXIOExperimentAdapter
         {
             get
             {
-                string str;
                 if (this.parent.AssignedPlatform == null)
                 {
                     return "";
                 }
-                object platformInformation = (this.parent.AssignedPlatform as IPlatformInformation).GetPlatformInformation((PlatformInformation) 2);
+                object platformInformation = (this.parent.AssignedPlatform as IPlatformInformation).GetPlatformInformation(PlatformInformation.IPAddress);
                 if (platformInformation != null)
                 {
-                    str = (string) platformInformation;
+                    return (string) platformInformation;
                 }
-                else
-                {
-                    str = "";
-                }
-                return str;
+                return "";
             }
         }
 
@@ -139,7 +129,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 {
                     throw new COMException(CommonResources.IDS_EXCEPT_PROP_NOT_READABLE_WHILE_DISCONNECTED);
                 }
-                object platformInformation = (this.parent.AssignedPlatform as IPlatformInformation).GetPlatformInformation((PlatformInformation) 3);
+                object platformInformation = (this.parent.AssignedPlatform as IPlatformInformation).GetPlatformInformation(PlatformInformation.Identifier);
                 if (platformInformation != null)
                 {
                     return (int) platformInformation;
@@ -147,9 +137,9 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 return 0;
             }
         }
-        public SCALEXIOPlatformConnectionSettings(ExtensionNGBase Parent, torneTec.PlatformAdapterObjects.IsDisconnectedDelegate isDisconnected, torneTec.PlatformAdapterObjects.IsAutomatedDelegate isAutomated)
+        public SCALEXIOPlatformConnectionSettings(ExtensionNGBase parent, torneTec.PlatformAdapterObjects.IsDisconnectedDelegate isDisconnected, torneTec.PlatformAdapterObjects.IsAutomatedDelegate isAutomated)
         {
-            this.parent = Parent;
+            this.parent = parent;
             this.IsAutomated = isAutomated;
             this.IsDisconnected = isDisconnected;
         }
