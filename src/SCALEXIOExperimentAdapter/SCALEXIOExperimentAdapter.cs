@@ -44,7 +44,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
         /// </summary>
         private IComfortMessageHandler m_MsgHandler;
 
-        private SCALEXIOPlatformConnectionSettings connectionSettigs;
+        private SCALEXIOPlatformConnectionSettings connectionSettings;
         private SCALEXIOIdentificationInformation identificationInformation;
         private SCALEXIOHardwareInformation hardwareInformation;
         private SCALEXIOSoftwareInformation softwareInformation;
@@ -64,17 +64,16 @@ namespace torneTec.SCALEXIOExperimentAdapter
             rasterCapabilities = torneTec.Common.MeasurementConfiguration.RasterCapabilities.Interval;
 
             //Instance creation for showing subcategories
-            this.generalSettings = new SCALEXIOGeneralSettings(() => { if (AssignedPlatform == null) { return true; } else { return false; } }, () => { return AutomationFlag.IsAutomated; }, this);
-            this.connectionSettigs = new SCALEXIOPlatformConnectionSettings(this, () => { if (AssignedPlatform == null) { return true; } else { return false; } }, () => { return AutomationFlag.IsAutomated; });
-            this.identificationInformation = new SCALEXIOIdentificationInformation(this, () => { if (AssignedPlatform == null) { return true; } else { return false; } }, () => { return AutomationFlag.IsAutomated; });
-            this.hardwareInformation = new SCALEXIOHardwareInformation(this, () => { if (AssignedPlatform == null) { return true; } else { return false; } }, () => { return AutomationFlag.IsAutomated; });
-            this.softwareInformation = new SCALEXIOSoftwareInformation(this, () => { if (AssignedPlatform == null) { return true; } else { return false; } }, () => { return AutomationFlag.IsAutomated; });
+            this.generalSettings = new SCALEXIOGeneralSettings(() => AssignedPlatform == null, () => AutomationFlag.IsAutomated, this);
+            this.connectionSettings = new SCALEXIOPlatformConnectionSettings(this, () => AssignedPlatform == null, () => AutomationFlag.IsAutomated);
+            this.identificationInformation = new SCALEXIOIdentificationInformation(this, () => AssignedPlatform == null, () => AutomationFlag.IsAutomated);
+            this.hardwareInformation = new SCALEXIOHardwareInformation(this, () => AssignedPlatform == null, () => AutomationFlag.IsAutomated);
+            this.softwareInformation = new SCALEXIOSoftwareInformation(this, () => AssignedPlatform == null, () => AutomationFlag.IsAutomated);
 
             //to avoid measurements with parallel DAQ-Services, they have to be measured sequentially via MES
             this.measurementServiceType = torneTec.DAQServices.ServiceType.ServiceViaMES;
 
             //Initialize messagehandler
-            m_MsgHandler = null;
             m_MsgHandler = new MessageHandlerBase();
             ((IMessageHandler)m_MsgHandler).InitializeMessageHandler(PlatformManagementConstants.s_PlatformManagement, s_subModuleID, s_ModuleName);
         }
@@ -280,8 +279,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                             var subName = Path.GetFileNameWithoutExtension(part.Name);
                             if (base.IsSingleSystem)
                             {
-                                var singleDevice = new List<PlatformBaseSubstitute>() { this.substituteSingle };
-                                var substitute = singleDevice.FirstOrDefault();
+                                var substitute = this.substituteSingle;
                                 if (substitute != null)
                                 {
                                     var deviceprop = substitute.ComDevice as IDeviceProperties2;
@@ -391,7 +389,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
         [Browsable(false)]
         public IPmSCALEXIOPlatformConnectionSettings ConnectionSettings
         {
-            get { return connectionSettigs; }
+            get { return connectionSettings; }
         }
 
         /// <summary>
@@ -764,12 +762,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<IPmSCALEXIOPlatformConnectionSettings>(getStaDeleg);
                 }
 
-                IPmSCALEXIOPlatformConnectionSettings @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = ConnectionSettings;
+                    return ConnectionSettings;
                 }
-                return @object;
             }
         }
 
@@ -784,12 +780,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<IPmSCALEXIOIdentificationInformation>(getStaDeleg);
                 }
 
-                IPmSCALEXIOIdentificationInformation @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = Identification;
+                    return Identification;
                 }
-                return @object;
             }
         }
 
@@ -804,12 +798,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<IPmSCALEXIOSoftwareInformation>(getStaDeleg);
                 }
 
-                IPmSCALEXIOSoftwareInformation @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = Software;
+                    return Software;
                 }
-                return @object;
             }
         }
 
@@ -824,12 +816,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<IPmSCALEXIOHardwareInformation>(getStaDeleg);
                 }
 
-                IPmSCALEXIOHardwareInformation @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = BoardHardware;
+                    return BoardHardware;
                 }
-                return @object;
             }
         }
 
@@ -844,12 +834,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<IPmSCALEXIOGeneralSettings>(getStaDeleg);
                 }
 
-                IPmSCALEXIOGeneralSettings @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = GeneralSettings;
+                    return GeneralSettings;
                 }
-                return @object;
             }
         }
 
@@ -864,12 +852,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<IPmSCALEXIOAssignment>(getStaDeleg);
                 }
 
-                IPmSCALEXIOAssignment @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = Assignment;
+                    return Assignment;
                 }
-                return @object;
             }
         }
 
@@ -884,12 +870,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<IPmPlatforms>(getStaDeleg);
                 }
 
-                IPmPlatforms @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = Platforms;
+                    return Platforms;
                 }
-                return @object;
             }
         }
 
@@ -904,12 +888,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<IPmControllableRealTimeApplication>(getStaDeleg);
                 }
 
-                IPmControllableRealTimeApplication @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = this.RealTimeApplication;
+                    return this.RealTimeApplication;
                 }
-                return @object;
             }
         }
 
@@ -924,12 +906,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<string>(getStaDeleg);
                 }
 
-                string @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = Name;
+                    return Name;
                 }
-                return @object;
             }
         }
 
@@ -944,12 +924,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<string>(getStaDeleg);
                 }
 
-                string @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = DisplayName;
+                    return DisplayName;
                 }
-                return @object;
             }
         }
 
@@ -964,12 +942,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<string>(getStaDeleg);
                 }
 
-                string @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = UniqueName;
+                    return UniqueName;
                 }
-                return @object;
             }
         }
 
@@ -984,12 +960,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<bool>(getStaDeleg);
                 }
 
-                bool @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = IsAssignable;
+                    return IsAssignable;
                 }
-                return @object;
             }
         }
 
@@ -1004,12 +978,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<ConnectionState>(getStaDeleg);
                 }
 
-                ConnectionState @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = ConnectionState;
+                    return ConnectionState;
                 }
-                return @object;
             }
         }
 
@@ -1024,12 +996,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<Capabilities>(getStaDeleg);
                 }
 
-                Capabilities @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = Capabilities;
+                    return Capabilities;
                 }
-                return @object;
             }
         }
 
@@ -1044,12 +1014,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<PlatformType>(getStaDeleg);
                 }
 
-                PlatformType @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = this.Type;
+                    return this.Type;
                 }
-                return @object;
             }
         }
 
@@ -1064,12 +1032,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<PlatformCalibrationState>(getStaDeleg);
                 }
 
-                PlatformCalibrationState @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = CalibrationState;
+                    return CalibrationState;
                 }
-                return @object;
             }
         }
 
@@ -1084,12 +1050,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<PlatformProposedCalibrationState>(getStaDeleg);
                 }
 
-                PlatformProposedCalibrationState @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = ProposedCalibrationState;
+                    return ProposedCalibrationState;
                 }
-                return @object;
             }
         }
 
@@ -1104,12 +1068,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<IPmIOPlatforms>(getStaDeleg);
                 }
 
-                IPmIOPlatforms @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = IOPlatforms;
+                    return IOPlatforms;
                 }
-                return @object;
             }
         }
 
@@ -1124,12 +1086,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<MeasurementState>(getStaDeleg);
                 }
 
-                MeasurementState @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = MeasurementState;
+                    return MeasurementState;
                 }
-                return @object;
             }
         }
 
@@ -1144,12 +1104,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<Object>(getStaDeleg);
                 }
 
-                Object @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = VariableDescriptions;
+                    return VariableDescriptions;
                 }
-                return @object;
             }
         }
 
@@ -1164,12 +1122,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     return this.m_STAInvoker.Call<Object>(getStaDeleg);
                 }
 
-                Object @object;
                 using (new AutomationFlag(true))
                 {
-                    @object = ActiveVariableDescription;
+                    return ActiveVariableDescription;
                 }
-                return @object;
             }
         }
 
@@ -1182,12 +1138,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 return this.m_STAInvoker.Call<bool>(getStaDeleg);
             }
 
-            bool @object;
             using (new AutomationFlag(true))
             {
-                @object = CanStopOnlineCalibration();
+                return CanStopOnlineCalibration();
             }
-            return @object;
         }
 
         void IPmSCALEXIOPlatform.StartOnlineCalibration()
@@ -1246,12 +1200,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 return this.m_STAInvoker.Call<bool>(getStaDeleg);
             }
 
-            bool @object;
             using (new AutomationFlag(true))
             {
-                @object = CanStartMeasurement();
+                return CanStartMeasurement();
             }
-            return @object;
         }
 
         bool IPmSCALEXIOPlatform.CanStopMeasurement()
@@ -1263,12 +1215,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 return this.m_STAInvoker.Call<bool>(getStaDeleg);
             }
 
-            bool @object;
             using (new AutomationFlag(true))
             {
-                @object = CanStopMeasurement();
+                return CanStopMeasurement();
             }
-            return @object;
         }
 
         void IPmSCALEXIOPlatform.StartMeasurement()
@@ -1359,12 +1309,10 @@ namespace torneTec.SCALEXIOExperimentAdapter
                 return this.m_STAInvoker.Call<bool>(getStaDeleg);
             }
 
-            bool @object;
             using (new AutomationFlag(true))
             {
-                @object = CanStartOnlineCalibration();
+                return CanStartOnlineCalibration();
             }
-            return @object;
         }
 
         
