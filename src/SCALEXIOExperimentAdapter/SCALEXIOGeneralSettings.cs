@@ -386,7 +386,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
 
                     bRet = Int32.TryParse((String)oValue, out intValue);
                     if (bRet)
-                        bStartingApplicationAfterLoad = (intValue == 1) ? true : false;
+                        bStartingApplicationAfterLoad = intValue == 1;
                 }
 
                 if (bRet)
@@ -399,7 +399,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                     {
                         bRet = Int32.TryParse((String)oValue, out intValue);
                         if (bRet)
-                            bEnforceStartingRealtimeApplication = (intValue == 1) ? true : false;
+                            bEnforceStartingRealtimeApplication = intValue == 1;
                     }
                 }
             }
@@ -430,7 +430,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
 
                         if (!bValueOK)
                             break;
-                        bStartingApplicationAfterLoad = (intValue == 0) ? false : true;
+                        bStartingApplicationAfterLoad = intValue != 0;
                     }
                     break;
 
@@ -440,7 +440,7 @@ namespace torneTec.SCALEXIOExperimentAdapter
                         if (!bValueOK)
                             break;
 
-                        bEnforceStartingRealtimeApplication = (intValue == 0) ? false : true;
+                        bEnforceStartingRealtimeApplication = intValue != 0;
                     }
                     break;
                 default:
